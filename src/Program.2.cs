@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using importer.ImportObjects;
@@ -9,7 +10,7 @@ using Microsoft.Identity.Client;
 namespace importer
 {
     
-    class Program
+    partial class Program
     {
 
         private static List<ToDo> _todos;
@@ -86,6 +87,12 @@ namespace importer
             {
                 _jdislog = System.IO.Path.Combine(Global.StorageDir, "rallebex.log");
                 RALRETRALog.Begin(_jdislog);
+                DataTable dt = PDAImport.ReadFile();
+                List<string> orders = PDAImport.DistinctWorkOrders(dt);
+                foreach (string order in orders)
+                {
+                    RALRETRALog.WriteToLog(_jdislog, $"Work Order: {order} Found in PDAFILE.XLS on {DateTime.Now.ToShortDateString()} {DateTime.Now.ToLongTimeString()}");
+                }
                 PDAImport.BuildDefaults();
                 while (true)
                 {

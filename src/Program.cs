@@ -19,67 +19,8 @@ namespace importer
     /// Console entry point. The first argument picks the mode, so starting with no arguments throws
     /// IndexOutOfRangeException before any work is done.
     /// </summary>
-    internal class Program
+    internal partial class Program
     {
-        private static List<ToDo> _todos = null;
-        private static string _jdislog = null;
-        private static string[] _args = null;
-        public static string[] Args { get => _args; set => _args = value; }
-        /// <summary>
-        /// Splits a minute into its tens and units digits, padding single digits with a leading
-        /// zero. For example, 5 becomes "05" and returns {0,5}, and 45 returns {4,5}.
-        /// </summary>
-        private static int[] TimeParts(int t)
-        {
-            string ST = t.ToString();
-            if(ST.Length == 1) ST = "0" + ST;
-            string FP = ST.Substring(0,1);
-            string LP = ST.Substring(1,1);
-            return new int[2]{Convert.ToInt32(FP), Convert.ToInt32(LP)};
-        }
-        private static async System.Threading.Tasks.Task Main(string[] args)
-        {
-            bool hasRun = false;
-            _args = args;
-            Global settings = new Global(args);
-            if (_args[0] == "pelleno")
-            {
-                _jdislog = Path.Combine(Global.StorageDir, "ralretra.log");
-                RALRETRALog.Begin(_jdislog);
-                RALRETRAImport.BuildDefaults();
-                // Polls the clock until the process is stopped. The mail run fires only at the
-                // minutes matched below.
-                while (true)
-                {
-                    int t = DateTime.Now.Minute;
-                    int[] parts = TimeParts(t);
-                    // && binds tighter than ||, so each pair is one minute. The pairs match
-                    // minutes 00, 05, 15, 30 and 45.
-                    if(parts[0] == 0 && parts[1] == 0|| parts[0] == 1 && parts[1] == 5 || parts[0] == 3 && parts[1] == 0 || parts[0] == 4 && parts[1] == 5 || parts[0] == 0 && parts[1] == 5)
-                    {
-                        // hasRun limits the import to one run per matching minute. It is cleared
-                        // on the next non-matching minute, and no two matching minutes are
-                        // adjacent, so each one fires.
-                        if (!hasRun)
-                        {
-                            RALRETRALog.WriteToLog(_jdislog, $"Beginning Import Procces @ {DateTime.Now.ToShortDateString()} {DateTime.Now.ToLongTimeString()}");
-                            hasRun = true;
-                            await MailService();
-                        }
-                    }
-                    else
-                        hasRun = false;
-                }                
-            }
-            else if(_args[0] == "rallebex")
-            {
-                _jdislog = Path.Combine(Global.StorageDir, "rallebex.log");
-                RALRETRALog.Begin(_jdislog);
-                DataTable dt = PDAImport.ReadFile();
-                List<string> orders = PDAImport.DistinctWorkOrders(dt);
-                PDAImport.BuildDefaults();
-            }
-        }
         /// <summary>
         /// One mail pass. It finds unread Inbox messages whose subject matches a filter and saves
         /// their file attachments. It then imports them, replies to each sender and files each

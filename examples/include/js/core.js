@@ -1,0 +1,2 @@
+// IMPORT_PRIORITY:100
+var core = {};

@@ -1,0 +1,2 @@
+// IMPORT_PRIORITY:-5
+core.start();

@@ -1,0 +1,2 @@
+// IMPORT_PRIORITY:10
+core.grid = function () {};

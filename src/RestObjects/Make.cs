@@ -1,0 +1,28 @@
+using Newtonsoft.Json;
+
+namespace importer.RestObjects
+{
+    /// <summary>
+    /// Make record from the web service.
+    /// </summary>
+    [JsonObject(MemberSerialization.OptIn)]
+    public class Make
+    {
+        [JsonProperty(PropertyName = "ID")]
+        public int ID { get; set; }
+        [JsonProperty(PropertyName = "Name")]
+        public string Name { get; set; }
+        [JsonProperty(PropertyName = "Description")]
+        public string Description { get; set; }
+        [JsonProperty(PropertyName = "IsActive")]
+        public bool IsActive { get; set; }
+        [JsonProperty(PropertyName = "CreateDate")]
+        public DateTime CreateDate { get; set; }
+        [JsonProperty(PropertyName = "CreateUserID")]
+        public int CreateUserID { get; set; }
+        [JsonProperty(PropertyName = "UpdateDate")]
+        public DateTime? UpdateDate { get; set; }
+        [JsonProperty(PropertyName = "UpdateUserID")]
+        public int UpdateUserID { get; set; }
+    }
+}
