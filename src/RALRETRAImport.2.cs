@@ -449,7 +449,7 @@ namespace importer
         /// <summary>
         /// Server-side search by serial. The caller still filters for an exact serial match.
         /// </summary>
-        private static List<Equipment> IsNewMachine(string serial)
+        internal static List<Equipment> IsNewMachine(string serial)
         {
             Dictionary<string, string> additionalParams = new Dictionary<string, string>();
             additionalParams.Add("search", serial);

@@ -17,15 +17,12 @@ namespace importer.ImportObjects
         public bool IsNew { get; set; }
 
         /// <summary>
-        /// Searches equipments.svc by serial, as RALRETRAImport.IsNewMachine does, and returns the
-        /// ID of the last machine whose serial is exactly this one, or 0 when there is none.
+        /// Searches equipments.svc by serial through RALRETRAImport.IsNewMachine and returns the ID
+        /// of the last machine whose serial is exactly this one, or 0 when there is none.
         /// </summary>
         public static int MachineExists(string serial)
         {
-            Dictionary<string, string> additionalParams = new Dictionary<string, string>();
-            additionalParams.Add("search", serial);
-            List<Equipment> found = new RESTService().RestGet<Equipment>("equipments.svc", additionalParams);
-            Equipment machine = found.FindAll(x => x.SerialNumber == serial).LastOrDefault();
+            Equipment machine = RALRETRAImport.IsNewMachine(serial).FindAll(x => x.SerialNumber == serial).LastOrDefault();
             return machine == null ? 0 : machine.ID;
         }
     }
