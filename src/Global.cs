@@ -88,10 +88,11 @@ namespace importer
                 // The day is everything before the month. The year is the 4 characters after it.
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                // The time starts one character before the first colon (-3 + 2 = -1) and runs to
-                // the end. "05|2023 9:30:00" gives "9:30:00". With hastime true and no colon, the
-                // start is -2 and Substring throws.
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                // The time starts two characters before the first colon, so a two-digit hour is
+                // kept whole, and runs to the end. "05|2023 14:30:00" gives "14:30:00" and
+                // "05|2023 9:30:00" gives " 9:30:00". With hastime true and no colon, the start is
+                // -3 and Substring throws.
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -102,7 +103,7 @@ namespace importer
                 d = d.Replace("FEB", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -113,7 +114,7 @@ namespace importer
                 d = d.Replace("MARCH", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -124,7 +125,7 @@ namespace importer
                 d = d.Replace("MAR", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -135,7 +136,7 @@ namespace importer
                 d = d.Replace("APRIL", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -146,7 +147,7 @@ namespace importer
                 d = d.Replace("APR", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -157,7 +158,7 @@ namespace importer
                 d = d.Replace("MAY", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -169,7 +170,7 @@ namespace importer
                 d = d.Replace("JUNE", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -180,7 +181,7 @@ namespace importer
                 d = d.Replace("JUN", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -191,7 +192,7 @@ namespace importer
                 d = d.Replace("JULY", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -202,7 +203,7 @@ namespace importer
                 d = d.Replace("JUL", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -213,7 +214,7 @@ namespace importer
                 d = d.Replace("AUG", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -225,7 +226,7 @@ namespace importer
                 d = d.Replace("SEPT", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -236,7 +237,7 @@ namespace importer
                 d = d.Replace("SEP", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -247,7 +248,7 @@ namespace importer
                 d = d.Replace("OCT", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -258,7 +259,7 @@ namespace importer
                 d = d.Replace("0CT", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -269,7 +270,7 @@ namespace importer
                 d = d.Replace("NOV", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);
@@ -280,7 +281,7 @@ namespace importer
                 d = d.Replace("DEC", "|");
                 t = d.Substring(0, d.IndexOf("|"));
                 x = d.Substring(d.IndexOf("|") + 1, 4);
-                if (hastime) ret = d.Substring(d.IndexOf(":") - 3 + 2);
+                if (hastime) ret = d.Substring(d.IndexOf(":") - 2);
                 else ret = "00:00:00.000";
                 string date = String.Format("{0}-{1}-{2} {3}", x, m, t, ret);
                 result = DateTime.Parse(date);

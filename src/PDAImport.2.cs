@@ -71,9 +71,12 @@ namespace importer
                 };
 
 
-                // Only the first sheet is returned. The stream is disposed when the method
-                // returns.
-                return reader.AsDataSet(conf).Tables[0];
+                // Only the first sheet is returned. The reader and the stream are disposed when
+                // the method returns.
+                using (reader)
+                {
+                    return reader.AsDataSet(conf).Tables[0];
+                }
             }
             
         }

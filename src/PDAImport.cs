@@ -70,6 +70,7 @@ namespace importer
 					}
 				};
 				var result = reader.AsDataSet(config);
+				reader.Dispose();
 				return result.Tables[0];
 			}
 		}

@@ -139,9 +139,19 @@ namespace importer
 
             var scopes = new string[] {Global.Settings.MailProperties.Scope};
 
-            // Client-credentials token for the app. It is acquired fresh on every run.
-            var authenticationResult = await confidentialClientApplication.AcquireTokenForClient(scopes)
-              .ExecuteAsync();
+            // Client-credentials token for the app. It is acquired fresh on every run; when that
+            // fails, this pass ends and the next scheduled minute tries again.
+            AuthenticationResult authenticationResult;
+            try
+            {
+                authenticationResult = await confidentialClientApplication.AcquireTokenForClient(scopes)
+                  .ExecuteAsync();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+                return;
+            }
 
             var service = new ExchangeService
             {
@@ -204,13 +214,16 @@ namespace importer
                                 _todos.Add(tdo);
                                 FileAttachment fileAttachment = attachment as FileAttachment;
                                 System.IO.File.WriteAllBytes(System.IO.Path.Combine(Global.StorageDir, attachmentFileName), fileAttachment.Content);
-                                // In this method the mail is updated and moved only inside the
-                                // attachment loop, so unread mail with no file attachment stays in
-                                // the inbox.
                                 email.IsRead = true;
-                                email.Update(ConflictResolutionMode.AlwaysOverwrite);
-                                email.Move(WellKnownFolderName.DeletedItems);
                             }
+                        }
+                        // The mail is updated and moved once, after all its attachments are saved,
+                        // and only when it had a file attachment, so unread mail with no file
+                        // attachment stays in the inbox.
+                        if (email.IsRead)
+                        {
+                            email.Update(ConflictResolutionMode.AlwaysOverwrite);
+                            email.Move(WellKnownFolderName.DeletedItems);
                         }
                     }
 
@@ -238,8 +251,18 @@ namespace importer
 
             var scopes = new string[] { Global.Settings.MailProperties.Scope };
 
-            var authenticationResult = await confidentialClientApplication.AcquireTokenForClient(scopes)
-              .ExecuteAsync();
+            // When the token can't be had, this pass ends and the next scheduled minute tries again.
+            AuthenticationResult authenticationResult;
+            try
+            {
+                authenticationResult = await confidentialClientApplication.AcquireTokenForClient(scopes)
+                  .ExecuteAsync();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+                return;
+            }
 
             var service = new ExchangeService
             {
@@ -290,6 +313,12 @@ namespace importer
                                 tdo.Sender = email.Sender.Address;
                                 tdo.SenderName = email.Sender.Name;
                                 var attachmentFileName = System.IO.Path.GetFileName(attachment.Name);
+                                // A name already saved in this pass gets its entry's index, so
+                                // each entry keeps its own file until it is moved.
+                                while (_todos.Exists(x => x.FileName == attachmentFileName))
+                                {
+                                    attachmentFileName = $"{System.IO.Path.GetFileNameWithoutExtension(attachmentFileName)}_{_todos.Count}{System.IO.Path.GetExtension(attachmentFileName)}";
+                                }
                                 tdo.FileName = attachmentFileName;
                                 _todos.Add(tdo);
                                 FileAttachment fileAttachment = attachment as FileAttachment;

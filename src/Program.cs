@@ -36,7 +36,17 @@ namespace importer
             .WithTenantId(Global.Settings.MailProperties.TenentID)
             .Build();
             string[] ewsScopes = new string[] { Global.Settings.MailProperties.Scope}; 
-            AuthenticationResult authResult = await cca.AcquireTokenForClient(ewsScopes).ExecuteAsync();
+            // When the token can't be had, this pass ends and the next one tries again.
+            AuthenticationResult authResult;
+            try
+            {
+                authResult = await cca.AcquireTokenForClient(ewsScopes).ExecuteAsync();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.Message);
+                return;
+            }
             ExchangeService ewsClient = new ExchangeService();
             ewsClient.Url = new Uri(Global.Settings.MailProperties.Url);
             ewsClient.Credentials = new OAuthCredentials(authResult.AccessToken);
@@ -83,6 +93,10 @@ namespace importer
                                 string attachmentFileName = Path.GetFileName(attachment.Name ?? string.Empty);
                                 if (string.IsNullOrWhiteSpace(attachmentFileName) || attachmentFileName == "." || attachmentFileName == "..")
                                     continue;
+                                // A name already saved in this pass gets its entry's index, so
+                                // each entry keeps its own file until it is moved.
+                                while (_todos.Exists(x => x.FileName == attachmentFileName))
+                                    attachmentFileName = $"{Path.GetFileNameWithoutExtension(attachmentFileName)}_{_todos.Count}{Path.GetExtension(attachmentFileName)}";
                                 ToDo todo = new ToDo();
                                 todo.Sender = msg.Sender.Address;
                                 todo.SenderName = msg.Sender.Name;
@@ -91,12 +105,16 @@ namespace importer
                                 FileAttachment fAttachment = attachment as FileAttachment;
                                 string fileAttachmentPath = Path.Combine(Global.StorageDir, attachmentFileName);                                
                                 File.WriteAllBytes(fileAttachmentPath, fAttachment.Content);
-                                // Messages without a usable file attachment are never marked or
-                                // moved. They stay unread and are examined again on every pass.
                                 msg.IsRead = true;
-                                msg.Update(ConflictResolutionMode.AlwaysOverwrite);
-                                msg.Move(WellKnownFolderName.DeletedItems);
                             }
+                        }
+                        // Marked and moved once, after all its attachments are saved. Messages
+                        // without a usable file attachment are never marked or moved. They stay
+                        // unread and are examined again on every pass.
+                        if (msg.IsRead)
+                        {
+                            msg.Update(ConflictResolutionMode.AlwaysOverwrite);
+                            msg.Move(WellKnownFolderName.DeletedItems);
                         }
                     }
                 }
@@ -133,12 +151,12 @@ namespace importer
                         // Overwrites an earlier file of the same name. The success and failure
                         // subfolders must already exist or File.Move throws.
                         File.Move(pathToFile, Path.Combine(Global.StorageDir, "success", sendMsg.FileName), true);
-                        RALRETRALog.WriteToLog(_jdislog, $"Work Order: {sendMsg.WorkOrderNumber} Successfully Imported from {sendMsg.FileName} on {DateTime.Now.ToShortTimeString()} {DateTime.Now.ToLongTimeString()}");
+                        RALRETRALog.WriteToLog(_jdislog, $"Work Order: {sendMsg.WorkOrderNumber} Successfully Imported from {sendMsg.FileName} on {DateTime.Now.ToShortDateString()} {DateTime.Now.ToLongTimeString()}");
                     }
                     else
                     {
                         File.Move(pathToFile, Path.Combine(Global.StorageDir, "failure", sendMsg.FileName), true);
-                        RALRETRALog.WriteToLog(_jdislog, $"Work Order: {sendMsg.WorkOrderNumber} Failed to Import from {sendMsg.FileName} on {DateTime.Now.ToShortTimeString()} {DateTime.Now.ToLongTimeString()}");
+                        RALRETRALog.WriteToLog(_jdislog, $"Work Order: {sendMsg.WorkOrderNumber} Failed to Import from {sendMsg.FileName} on {DateTime.Now.ToShortDateString()} {DateTime.Now.ToLongTimeString()}");
                     }
                 }
             }

@@ -86,8 +86,7 @@ namespace importer
             // without '*' gives a negative length and throws.
             string delDate = currentline.Substring(5, currentline.IndexOf("*") - 6);
             delDate = delDate.Trim();
-            // The result of Replace is discarded, so double spaces stay in delDate.
-            delDate.Replace("  ", " ");
+            delDate = delDate.Replace("  ", " ");
             todo.WorkOrder.CreateDate = Global.DateFormatter(delDate, true);
         }
 
@@ -139,9 +138,10 @@ namespace importer
                 // 4.
                 todo.Customer.City = comma == -1 ? "" : currentline.Substring(3, comma - 3);
                 todo.Customer.State = currentline.Substring(currentline.IndexOf(",") + 2, 2);
-                // Zip starts 5 past the comma, which leaves room for ", ST" and a space. Example:
-                // "   Ames, IA  50010" gives zip from index 12.
-                todo.Customer.Zip = currentline.Substring(comma + 5, 7);
+                // Zip starts 5 past the comma, which leaves room for ", ST" and a space, and runs
+                // at most 7 characters, fewer where the line ends first. Example: "CT Ames, IA
+                // 50010" gives "50010" from index 12.
+                todo.Customer.Zip = currentline.Substring(comma + 5, Math.Min(7, strlen - (comma + 5)));
             }
         }
         /// <summary>
@@ -372,6 +372,8 @@ namespace importer
             // Returns the object the service sends back, which gives the caller a server-assigned
             // ID.
             Customer customerid = _rservice.PostRest<Customer>(businessObj, "customers.svc");
+            // Cached, so a later file of this pass finds the customer.
+            if (customerid != null) _customers.Add(customerid);
 
             return customerid;
         }
@@ -403,6 +405,7 @@ namespace importer
 
                 string makeObj = Serialize.ToJson(tmpMake);
                 tmpMake = _rservice.PostRest<Make>(makeObj, "makes.svc");
+                if (tmpMake != null) _makes.Add(tmpMake);
             }
 
             model.Make = tmpMake;
@@ -410,6 +413,8 @@ namespace importer
             string businessObj = Serialize.ToJson(model);
 
             Model modelResult = _rservice.PostRest<Model>(businessObj, "models.svc");
+            // The new make and model are cached, so a later file of this pass reuses them.
+            if (modelResult != null) _models.Add(modelResult);
 
             return modelResult;
         }
@@ -479,7 +484,9 @@ namespace importer
 
             List<Equipment> eqResult = IsNewMachine(todo.Equipment.SerialNumber);
 
-            todo.Equipment.IsNew = eqResult.Count == 0 ? true : false;
+            // The search also returns near matches, so the machine is new unless one has exactly
+            // this serial.
+            todo.Equipment.IsNew = !eqResult.Select(x => x.SerialNumber).Contains(todo.Equipment.SerialNumber.Trim());
             if (todo.Equipment.IsNew)
             {
                 if (model == null)
@@ -491,9 +498,9 @@ namespace importer
                     model = _models.Where(x => x.Name.Contains(sModel)).OrderBy(x => x.ID).LastOrDefault();
                     if (model == null)
                     {
-                        // When a model is created here, no machine is created and eq stays an
-                        // empty Equipment.
+                        // The new model gets the new machine too.
                         model = CreateNewModel(prod, todo);
+                        eq = CreateNewMachine(model, customer, todo);
                     }
                     else
                     {
@@ -509,8 +516,7 @@ namespace importer
             {
                 string eqSerial = todo.Equipment.SerialNumber.Trim();
                 List<Equipment> eqList = eqResult.FindAll(x => x.SerialNumber == eqSerial);
-                // Takes the last exact serial match; if the search returned only near matches, the
-                // list is empty and this throws.
+                // Takes the last exact serial match.
                 eq = eqList[eqList.Count - 1];
                 eq.Customer = customer;
             }
@@ -576,7 +582,7 @@ namespace importer
             // The work order already exists at this point; only the inspection is skipped.
             if (template == null || template.ID == 0)
             {
-                todo.Validation = string.Format("Work Order {0} was created but there is no template matching model # {1}", wo.Number, model.Name);
+                todo.Validation = string.Format("Work Order {0} was created but there is no template matching model # {1}", wo.Number, model?.Name ?? eqmdl);
                 todo.Success = false;
                 return;
             }
@@ -611,6 +617,11 @@ namespace importer
             {
                 todo.Success = true;
             }
+            else
+            {
+                todo.Success = false;
+                todo.Validation = string.Format("Work Order {0} was created but its inspection was not", wo.Number);
+            }
 
         }
 
@@ -644,18 +655,16 @@ namespace importer
 
                 foreach (string f in files)
                 {
-                    // Single quotes are doubled before parsing, which shifts later fixed columns
-                    // by one per quote.
-                    string currentline = f.Trim().Replace("'", "''");
+                    string currentline = f.Trim();
 
                     // Page headers reset the counter: page 1 restarts at line 1, and later pages
-                    // jump to 18 so detail parsing continues. Needs the line to be at least 78
-                    // characters long.
-                    if (currentline.Contains("Page") && currentline.Substring(78).Trim() != "1")
+                    // jump to 18 so detail parsing continues. A header runs to its page number
+                    // at column 78, so a shorter line that holds "Page" is no header.
+                    if (currentline.Contains("Page") && currentline.Length >= 78 && currentline.Substring(78).Trim() != "1")
                     {
                         lineNumber = 18;
                     }
-                    if (currentline.Contains("Page") && currentline.Substring(78).Trim() == "1")
+                    if (currentline.Contains("Page") && currentline.Length >= 78 && currentline.Substring(78).Trim() == "1")
                     {
                         lineNumber = 1;
                     }
@@ -713,6 +722,8 @@ namespace importer
             catch (Exception ex)
             {
                 System.Console.WriteLine(ex.Message);
+                todo.Success = false;
+                todo.Validation = ex.Message;
             }
 
         }

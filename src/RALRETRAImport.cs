@@ -88,7 +88,7 @@ namespace importer
 		{
 			string val = currentline.Substring(5, (currentline.IndexOf("*") - 6));
 			val = val.Trim();
-			val.Replace("  ", " ");
+			val = val.Replace("  ", " ");
 
 			todo.WorkOrder.CreateDate = Global.DateFormatter(val, true);
 		}
@@ -131,13 +131,13 @@ namespace importer
 			if (lineNumber == 8)
 			{
 				// The city runs from column 3 up to the comma. The state is the two characters two
-				// past the comma, and the zip is the seven characters five past it, so "X, ST
-				// 1234567" fills all three.
+				// past the comma, and the zip is up to seven characters five past it, so "X, ST
+				// 1234567" fills all three and a line that ends sooner gives a shorter zip.
 				int comma = currentline.IndexOf(",");
 				int length = currentline.Length - 3;
 				todo.Customer.City = (comma == -1) ? "" : currentline.Substring(3, (comma - 3));
 				todo.Customer.State = currentline.Substring(currentline.IndexOf(",") + 2, 2);
-				todo.Customer.Zip = currentline.Substring((comma + 5), 7);
+				todo.Customer.Zip = currentline.Substring((comma + 5), Math.Min(7, currentline.Length - (comma + 5)));
 			}
 
 		}
@@ -304,8 +304,8 @@ namespace importer
 		}
 
 		/// <summary>
-		/// Posts the customer and returns the service's copy. -1 is the user ID on every record
-		/// this importer writes. _customers is not updated here.
+		/// Posts the customer and returns the service's copy, which is added to _customers. -1 is
+		/// the user ID on every record this importer writes.
 		/// </summary>
 		static Customer CreateNewCustomer(ToDo todo)
 		{
@@ -325,6 +325,7 @@ namespace importer
 
 			string json = Serialize.ToJson(cust);
 			cust = _rservice.PostRest<Customer>(json, "customers.svc");
+			if (cust != null) _customers.Add(cust);
 
 			return cust;
 		}
@@ -358,12 +359,14 @@ namespace importer
 
 				string json = Serialize.ToJson<Make>(make);
 				make = _rservice.PostRest<Make>(json, "makes.svc");
+				if (make != null) _makes.Add(make);
 			}
 			nm.Make = make;
 
 			// Add new model
 			string json1 = Serialize.ToJson<Model>(nm);
 			nm = _rservice.PostRest<Model>(json1, "models.svc");
+			if (nm != null) _models.Add(nm);
 
 			return nm;
 		}
@@ -422,7 +425,8 @@ namespace importer
 				customer = CreateNewCustomer(todo);
 			// *****  check if the machine already exists
 			List<Equipment> NewMachine = IsNewMachine(todo.Equipment.SerialNumber);
-			todo.Equipment.IsNew = NewMachine.Count == 0;
+			// The search also returns near matches, so only an exact serial is a known machine.
+			todo.Equipment.IsNew = !NewMachine.Select(x => x.SerialNumber).Contains(todo.Equipment.SerialNumber.Trim());
 			if (todo.Equipment.IsNew)
 			{
 				if (model == null)
@@ -431,10 +435,10 @@ namespace importer
 					// substring and the highest ID wins; "D6T" looks for names containing "D6".
 					string sModel = todo.Equipment.Model.Trim().Substring(0, todo.Equipment.Model.Length - 1);
 					model = _models.Where(x => x.Name.Contains(sModel)).OrderBy(x => x.ID).LastOrDefault();
+					// A new model is posted first, and the machine is made with it.
 					if (model == null)
 						model = CreateNewModel(defaultP, todo);
-					else
-						equipment = CreateNewMachine(model, customer, todo);
+					equipment = CreateNewMachine(model, customer, todo);
 				}
 				else
 				{
@@ -507,14 +511,14 @@ namespace importer
 			string json = Serialize.ToJson<WorkOrder>(wo);
 			wo = _rservice.PostRest<WorkOrder>(json, "workorders.svc");
 			// This marks only that the work order posted. The template and inspection steps below
-			// can reset it.
+			// set the outcome.
 			if (wo.ID != 0)
 				todo.Success = true;
 
 			// if no current template and onder was created
 			if ((template == null || template.ID == 0) == true)
 			{
-				todo.Validation = string.Format("Work Order {0} was created but there is no template matching model # {1}", wo.Number, model.Name);
+				todo.Validation = string.Format("Work Order {0} was created but there is no template matching model # {1}", wo.Number, model?.Name ?? eqmdl);
 				todo.Success = false;
 			}
 			else
@@ -531,6 +535,11 @@ namespace importer
 				if (current != null && current.ID != 0)
 				{
 					todo.Success = true;
+				}
+				else
+				{
+					todo.Success = false;
+					todo.Validation = string.Format("Work Order {0} was created but its inspection was not", wo.Number);
 				}
 			}
 		}
@@ -556,11 +565,12 @@ namespace importer
 				string[] lines = RemoveWhiteSpace(ref filelines);
 				for (int a = 0; a < lines.Length; a++)
 				{
-					// Single quotes are doubled before parsing, so extracted fields carry "''".
-					string currentline = lines[a].Trim().Replace("'", "''");
-					if (currentline.Contains("Page") && (currentline.Substring(78).Trim() != "1"))
+					string currentline = lines[a].Trim();
+					// A page header runs to its page number at column 78; a shorter line that
+					// holds "Page" is no header.
+					if (currentline.Contains("Page") && currentline.Length >= 78 && (currentline.Substring(78).Trim() != "1"))
 						line = 18;
-					else if (currentline.Contains("Page") && (currentline.Substring(78).Trim() == "1"))
+					else if (currentline.Contains("Page") && currentline.Length >= 78 && (currentline.Substring(78).Trim() == "1"))
 						line = 1;
 					switch (line)
 					{
@@ -605,6 +615,8 @@ namespace importer
 			catch (Exception ex)
 			{
 				Console.WriteLine(ex.Message);
+				todo.Success = false;
+				todo.Validation = ex.Message;
 			}
 		}
 

@@ -62,10 +62,9 @@ namespace importer
 		*/
 		public string RestGet(string endpoint, Dictionary<string, string> parameters = null)
 		{
-			// The endpoint is placed both in the client URL and in the request resource, so it
-			// appears twice in the path. The parameters argument is not used.
+			// The endpoint is in the client URL only. The parameters argument is not used.
 			RestSharp.RestClient restClient = new RestSharp.RestClient(_baseUrl + "/" + endpoint + "/");
-			RestRequest rr = new RestRequest(endpoint, RestSharp.Method.Get);
+			RestRequest rr = new RestRequest();
 			rr.AddHeader("Accept", "application/json");
 			rr.Method = Method.Get;
 			
@@ -74,8 +73,8 @@ namespace importer
 		}
 
 		/// <summary>
-		/// The single flag is not used. Parameters are appended as key/value with no slash between
-		/// pairs, so {a:1, b:2} gives .../endpoint/a/1b/2.
+		/// The single flag is not used. Parameters are appended as key/value path segments, so
+		/// {a:1, b:2} gives .../endpoint/a/1/b/2.
 		/// </summary>
 		public T RestGet<T>(bool single, string endpoint, Dictionary<string, string> parameters = null)
 		{
@@ -85,7 +84,7 @@ namespace importer
 			{
 				foreach (var kvp in parameters)
 				{
-					url = url + kvp.Key + "/" + kvp.Value;
+					url = url + (url.EndsWith("/") ? "" : "/") + kvp.Key + "/" + kvp.Value;
 				}
 			}
 			RestSharp.RestClient restClient = new RestSharp.RestClient(url);
@@ -129,7 +128,7 @@ namespace importer
 			// A null parameters argument throws here, unlike in the GET overloads.
 			foreach (var kvp in parameters)
 			{
-				url = url + kvp.Key + "/" + kvp.Value;
+				url = url + (url.EndsWith("/") ? "" : "/") + kvp.Key + "/" + kvp.Value;
 			}
 
 			RestSharp.RestClient restClient = new RestSharp.RestClient(url);
@@ -170,7 +169,7 @@ namespace importer
 
 			foreach (var kvp in parameters)
 			{
-				url = url + kvp.Key + "/" + kvp.Value;
+				url = url + (url.EndsWith("/") ? "" : "/") + kvp.Key + "/" + kvp.Value;
 			}
 
 			RestSharp.RestClient restClient = new RestSharp.RestClient(url);
@@ -191,7 +190,7 @@ namespace importer
 			{
 				foreach (var kvp in parameters)
 				{
-					url = url + kvp.Key + "/" + kvp.Value;
+					url = url + (url.EndsWith("/") ? "" : "/") + kvp.Key + "/" + kvp.Value;
 				}
 			}
 			

@@ -84,7 +84,7 @@ namespace importer
             // Returns the raw response body without reading the envelope.
             string url = _baseUrl + "/" + endpoint + "/";
             RestClient client = new RestClient(url);
-            RestRequest request = new RestRequest(endpoint, RestSharp.Method.Get);
+            RestRequest request = new RestRequest();
             request.AddHeader("Accept", "application/json");
             request.Method = RestSharp.Method.Get;
             RestResponse response = client.Execute(request);
@@ -98,7 +98,7 @@ namespace importer
             {
                 foreach(KeyValuePair<string,string> kvp in parameters)
                 {
-                    url = url + kvp.Key + "/" + kvp.Value;
+                    url = url + (url.EndsWith("/") ? "" : "/") + kvp.Key + "/" + kvp.Value;
                 }
             }
             RestClient client = new RestClient(url);
@@ -138,7 +138,7 @@ namespace importer
             string url = _baseUrl + "/" + endpoint + "/";
             foreach(KeyValuePair<string,string> kvp in parameters)
             {
-                url = url + kvp.Key + "/" + kvp.Value;
+                url = url + (url.EndsWith("/") ? "" : "/") + kvp.Key + "/" + kvp.Value;
             }
             RestClient client = new RestClient(url);
             RestRequest request = new RestRequest(url, Method.Post);
@@ -160,7 +160,7 @@ namespace importer
             {
                 foreach (KeyValuePair<string, string> kvp in parameters)
                 {
-                    url = url + kvp.Key + "/" + kvp.Value;
+                    url = url + (url.EndsWith("/") ? "" : "/") + kvp.Key + "/" + kvp.Value;
                 }
             }
             RestClient client = new RestClient(url);

@@ -126,11 +126,12 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    // Net offset -1: the time is taken from one character before the first colon
-                    // to the end. For "05|2021 9:30:00", the colon is at 8 and the time is
-                    // "9:30:00". The text must contain a colon when hastime is true, or the start
-                    // index is negative and Substring throws.
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    // The time is taken from two characters before the first colon to the end,
+                    // so a two-digit hour is kept whole. For "05|2021 12:30:00", the colon is at
+                    // 10 and the time is "12:30:00"; for "05|2021 9:30:00" it is " 9:30:00". The
+                    // text must contain a colon when hastime is true, or the start index is
+                    // negative and Substring throws.
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -148,7 +149,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -164,7 +165,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -180,7 +181,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -196,7 +197,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -212,7 +213,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -228,7 +229,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -244,7 +245,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -260,7 +261,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -276,7 +277,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -292,7 +293,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -308,7 +309,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -324,7 +325,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -340,7 +341,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -356,7 +357,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -372,7 +373,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -388,7 +389,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {
@@ -404,7 +405,7 @@ namespace importer
                 year = d.Substring(d.IndexOf("|") + 1, 4);
                 if (hastime)
                 {
-                    time = d.Substring(d.IndexOf(":") - 3 + 2);
+                    time = d.Substring(d.IndexOf(":") - 2);
                 }
                 else
                 {

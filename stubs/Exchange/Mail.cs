@@ -223,7 +223,7 @@ namespace Microsoft.Exchange.WebServices.Data
         public byte[] Content { get; internal set; }
 
         /// <summary>
-        /// Reads the file from its message's folder, wherever the message is now.
+        /// Reads the file from the folder its message was loaded from.
         /// </summary>
         public override void Load()
         {
@@ -295,7 +295,9 @@ namespace Microsoft.Exchange.WebServices.Data
         }
 
         /// <summary>
-        /// Moves the message's folder into that folder of the same mailbox.
+        /// Moves the message's folder into that folder of the same mailbox. As with the service's
+        /// item ids, this object still names the old place afterwards, so a later Update, Move or
+        /// attachment Load through it fails.
         /// </summary>
         public void Move(WellKnownFolderName destinationFolderName)
         {
@@ -307,7 +309,6 @@ namespace Microsoft.Exchange.WebServices.Data
             }
             Directory.CreateDirectory(Path.GetDirectoryName(target));
             Directory.Move(Folder, target);
-            Folder = target;
         }
 
         /// <summary>

@@ -6,7 +6,8 @@ namespace importer.Tests
     {
         /// <summary>
         /// Long spellings are matched before their three-letter prefixes (MARCH before MAR), the
-        /// "0CT" misprint reads as October, and a text with no other month reads as December.
+        /// "0CT" misprint reads as October, a text with no other month reads as December, and the
+        /// time keeps a two-digit hour whole.
         /// </summary>
         [Fact]
         public void DateFormatterReadsEveryMonthSpelling()
@@ -20,6 +21,7 @@ namespace importer.Tests
             Assert.Equal(new DateTime(2021, 10, 5), Global.DateFormatter("050CT2021", false));
             Assert.Equal(new DateTime(2021, 12, 5), Global.DateFormatter("05DEC2021", false));
             Assert.Equal(new DateTime(2026, 1, 5, 9, 30, 0), Global.DateFormatter("05JAN2026 09:30:00", true));
+            Assert.Equal(new DateTime(2026, 1, 5, 14, 30, 0), Global.DateFormatter("05JAN2026 14:30:00", true));
         }
     }
 }

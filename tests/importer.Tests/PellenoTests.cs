@@ -66,8 +66,8 @@ namespace importer.Tests
 
         /// <summary>
         /// A known customer and machine are reused, the template falls back to the model minus its
-        /// last character, a model with no template still gets its work order but goes to failure/
-        /// with the file sent back, and mail that matches no filter stays unread.
+        /// last character, a model with no template still gets its work order and machine but goes
+        /// to failure/ with the file sent back, and mail that matches no filter stays unread.
         /// </summary>
         [Fact]
         public async Task ReuseTemplateFallbackNoTemplateAndFilter()
@@ -82,13 +82,16 @@ namespace importer.Tests
             await JobSetup.Pass("RALRETRAWork");
 
             RESTService service = new RESTService();
+            Assert.Contains("\"Tractor\"", service.RestGet("products.svc"));
             Assert.Single(service.RestGet<Customer>("customers.svc"));
-            Assert.Single(service.RestGet<Equipment>("equipments.svc"));
+            Equipment machine = Assert.Single(service.RestGet<Equipment>("equipments.svc"), e => e.ID != 300);
             List<WorkOrder> workOrders = service.RestGet<WorkOrder>("workorders.svc");
             Assert.Equal(new[] { "200001", "200002" }, workOrders.Select(w => w.Number).OrderBy(n => n));
             Assert.All(workOrders, w => Assert.Equal(100, w.Customer.ID));
             Assert.Equal(300, workOrders.Single(w => w.Number == "200001").Equipment.ID);
-            Assert.Contains(service.RestGet<Model>("models.svc"), m => m.Name == "X9000" && m.Make.Name == "ACME" && m.Product.ID == 14);
+            Assert.Equal(machine.ID, workOrders.Single(w => w.Number == "200002").Equipment.ID);
+            Assert.Equal("AC9000X0001", machine.SerialNumber);
+            Assert.Contains(service.RestGet<Model>("models.svc"), m => m.ID == machine.Model.ID && m.Name == "X9000" && m.Make.Name == "ACME" && m.Product.ID == 14);
 
             Assert.True(File.Exists(Path.Combine(job.Store, "success", "WO200001.txt")));
             Assert.True(File.Exists(Path.Combine(job.Store, "failure", "WO200002.txt")));
@@ -101,6 +104,53 @@ namespace importer.Tests
             string inbox = Path.Combine(job.Folder(Mailbox, "Inbox"), other);
             Assert.False((bool)JobSetup.ReadMessage(inbox)["IsRead"]);
             Assert.Single(Directory.GetDirectories(job.Folder(Mailbox, "Inbox")));
+        }
+
+        /// <summary>
+        /// In one pass: two messages whose attachments share a name each get their own file and
+        /// reply; a new customer with an apostrophe and a new model are read as printed and created
+        /// once; a serial that only part-matches a known machine makes a new machine; a zip at the
+        /// end of its line and "Page" in a short remark line are read; and a known machine whose
+        /// model is not cached and has no template gets its reason.
+        /// </summary>
+        [Fact]
+        public async Task SameNamesApostropheNearSerialShortLinesAndUncachedModel()
+        {
+            using JobSetup job = new JobSetup("pelleno", true);
+            DateTime now = DateTime.Now;
+            string first = Encoding.UTF8.GetString(Printout("300001", "O'NEIL FARMS", "ACME", "Z100", "1RW6120RHKD0045"))
+                .Replace("CT Ames, IA 50010    USA", "CT Ames, IA  50010");
+            string second = Encoding.UTF8.GetString(Printout("300002", "O'NEIL FARMS", "ACME", "Z100", "AC100Z0002"))
+                .Replace("GATE CODE 4411      ", "SEE Page 4 OF MANUAL");
+            job.AddMessage(Mailbox, "RALRETRA WO300001", now, ("WO.txt", Encoding.UTF8.GetBytes(first)));
+            job.AddMessage(Mailbox, "RALRETRA WO300002", now.AddMinutes(-1), ("WO.txt", Encoding.UTF8.GetBytes(second)));
+            job.AddMessage(Mailbox, "RALRETRA WO300003", now.AddMinutes(-2), ("WO3.txt", Printout("300003", "RIVERSIDE GRAIN CO", "DEERE", "X7000", "1RW6120RHKD004567")));
+            RALRETRAImport.BuildDefaults();
+
+            await JobSetup.Pass("RALRETRAWork");
+
+            RESTService service = new RESTService();
+            Customer customer = Assert.Single(service.RestGet<Customer>("customers.svc"), c => c.ID != 100);
+            Assert.Equal("O'NEIL FARMS", customer.Name.Trim());
+            Assert.Equal("0000200777", customer.Number);
+            Assert.Equal("50010", customer.ZipCode.Trim());
+            List<WorkOrder> workOrders = service.RestGet<WorkOrder>("workorders.svc");
+            Assert.Equal(new[] { "300001", "300002", "300003" }, workOrders.Select(w => w.Number).OrderBy(n => n));
+            Equipment machine = workOrders.Single(w => w.Number == "300001").Equipment;
+            Assert.Equal("1RW6120RHKD0045", machine.SerialNumber);
+            Assert.NotEqual(300, machine.ID);
+            Assert.Equal("CALL BEFORE ARRIVAL SEE Page 4 OF MANUAL", workOrders.Single(w => w.Number == "300002").SpecialInstructions);
+            Model model = Assert.Single(service.RestGet<Model>("models.svc"), m => m.Name == "Z100");
+            Assert.Equal(model.ID, workOrders.Single(w => w.Number == "300002").Equipment.Model.ID);
+
+            Dictionary<string, string> replies = Directory.GetDirectories(job.Folder(Sent, "SentItems"))
+                .Select(JobSetup.ReadMessage).ToDictionary(m => (string)m["Subject"], m => (string)m["Body"]);
+            string noTemplate = "Had Errors while importing: Work Order {0} was created but there is no template matching model # {1}";
+            Assert.Equal("RALRETRA File: WO.txt Work Order:300001 " + string.Format(noTemplate, "300001", "Z100"), replies["WO.txt"]);
+            Assert.Equal("RALRETRA File: WO_1.txt Work Order:300002 " + string.Format(noTemplate, "300002", "Z100"), replies["WO_1.txt"]);
+            Assert.Equal("RALRETRA File: WO3.txt Work Order:300003 " + string.Format(noTemplate, "300003", "X7000"), replies["WO3.txt"]);
+            Assert.Equal(first, File.ReadAllText(Path.Combine(job.Store, "failure", "WO.txt")));
+            Assert.Equal(second, File.ReadAllText(Path.Combine(job.Store, "failure", "WO_1.txt")));
         }
     }
 }
