@@ -1,7 +1,7 @@
 // Stand-in for Microsoft.Identity.Client (MSAL) sign-in. The Microsoft sign-in service that the
 // importer's confidential client asks for its Exchange token can't be reached from here, so this
 // client issues the access token locally, with no network. Only the members that src/Program.cs
-// and src/Program.2.cs call.
+// and src/Program.MailService.cs call.
 namespace Microsoft.Identity.Client
 {
     public interface IConfidentialClientApplication

@@ -2,7 +2,7 @@
 // which no registry here serves. The service's Url is a file:// folder of mailboxes:
 //   <root>/<mailbox address>/<Inbox|DeletedItems|SentItems>/<message id>/message.json
 // with each message's attachment files beside its message.json. Only the members that
-// src/Program.cs and src/Program.2.cs call.
+// src/Program.cs and src/Program.MailService.cs call.
 using System.Collections.ObjectModel;
 using System.Text.Json;
 

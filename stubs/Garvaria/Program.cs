@@ -1,5 +1,5 @@
 // Small working replacement of the Garvaria work-order web service that Settings.Garvaria points
-// at. It answers the routes that src/RESTService.2.cs builds, <base>/<name>.svc/, in RESTResponse's
+// at. It answers the routes that src/RESTService.cs builds, <base>/<name>.svc/, in RESTResponse's
 // envelope, and keeps the records in memory, starting from seed.json beside it.
 // Start: dotnet run --project stubs/Garvaria -- --urls http://127.0.0.1:5080
 using System.Text.Json.Nodes;
