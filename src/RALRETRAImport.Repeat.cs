@@ -380,7 +380,7 @@ namespace importer
 			equipment.BarcodeID = null;
 			equipment.CreateDate = DateTime.Now;
 			equipment.UpdateDate = DateTime.Now;
-			equipment.UpateUserID = -1;
+			equipment.UpdateUserID = -1;
 			equipment.CreateUserID = -1;
 			equipment.Description = todo.Equipment.SerialNumber;
 			equipment.IsActive = true;

@@ -429,7 +429,7 @@ namespace importer
             eq.BarcodeID = null;
             eq.CreateDate = DateTime.Now;
             eq.UpdateDate = DateTime.Now;
-            eq.UpateUserID = -1;
+            eq.UpdateUserID = -1;
             eq.CreateUserID = -1;
             eq.Description = todo.Equipment.SerialNumber;
             eq.IsActive = true;

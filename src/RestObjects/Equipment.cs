@@ -38,11 +38,8 @@ namespace importer.RestObjects
         public string SerialNumber { get; set; }
         [JsonProperty(PropertyName = "UpdateDate")]
         public DateTime? UpdateDate { get; set; }
-        /// <summary>
-        /// Mapped to "UpdateUserID" in JSON whatever the property is called.
-        /// </summary>
         [JsonProperty(PropertyName = "UpdateUserID")]
-        public int? UpateUserID { get; set; }
+        public int? UpdateUserID { get; set; }
         [JsonProperty(PropertyName = "Make")]
         public Make Make { get; set; }
         /// <summary>
