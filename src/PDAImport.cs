@@ -79,7 +79,7 @@ namespace importer
 		public static List<string> DistinctWorkOrders(DataTable data)
 		{
 			// Begin the process by finding the work order number for segments 02 and 03 for which the service technician has a value
-			List<string> drows = new List<string>();
+			List<string> workOrders = new List<string>();
 			// Field<string> throws InvalidCastException if a column holds numbers. Segments must
 			// match "02" or "03" exactly, leading zero included.
 			var query = from row in data.AsEnumerable()
@@ -90,8 +90,8 @@ namespace importer
 						select row.Field<string>("DBS Workorder Number");
 			// Removes duplicate work order numbers, since one work order can span several rows.
 			var result = query.Distinct();
-			drows.AddRange(result);
-			return drows;
+			workOrders.AddRange(result);
+			return workOrders;
 		}
 
 		public static void BuildDefaults()

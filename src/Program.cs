@@ -369,8 +369,8 @@ namespace importer
                         replyemail.Attachments.AddFileAttachment(System.IO.Path.Combine(Global.StorageDir, done.FileName));
                     }
 
-                    string fnn = done.FileName.Substring(done.FileName.LastIndexOf("/") + 1);
-                    replyemail.Subject = fnn;
+                    string fileNameOnly = done.FileName.Substring(done.FileName.LastIndexOf("/") + 1);
+                    replyemail.Subject = fileNameOnly;
                     replyemail.ToRecipients.Add(new EmailAddress(done.Sender));
                     replyemail.CcRecipients.Add(new EmailAddress("importcc@example.com"));
                     replyemail.Body = replyString;

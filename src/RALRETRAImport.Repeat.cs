@@ -47,7 +47,7 @@ namespace importer
 		/// Removes every carriage return so that both "\r\n" and "\n" endings split on '\n' alone.
 		/// Blank lines stay in the list.
 		/// </summary>
-		static List<string> WriteFileToText(string file)
+		static List<string> ReadFileLines(string file)
 		{
 			List<string> data = new List<string>();
 			string databin = string.Empty;
@@ -192,15 +192,15 @@ namespace importer
 			if (!string.IsNullOrEmpty(todo.WorkOrder.InspectionLevel))
 				todo.WorkOrder.InspectionInterval = pm;
 			// need to tear apart this string for Inspection Type
-			string boof = currentline.Substring(currentline.IndexOf(":") + 2);
+			string type = currentline.Substring(currentline.IndexOf(":") + 2);
 			// The type is the first token after the code, cut at the first double space. An
 			// unknown type falls back to the "PM" entry, which must exist or the indexer throws.
-			boof = boof.Substring(boof.IndexOf(" ") + 1).Trim();
-			boof = boof.Substring(0, boof.IndexOf("  ") + 1).Trim();
-			if (boof.IndexOf(" ") > 0)
-				boof = boof.Substring(0, boof.IndexOf(" ")).Trim();
-			if (InspectionType.ContainsKey(boof))
-				todo.WorkOrder.InspectionType = InspectionType[boof].ToString();
+			type = type.Substring(type.IndexOf(" ") + 1).Trim();
+			type = type.Substring(0, type.IndexOf("  ") + 1).Trim();
+			if (type.IndexOf(" ") > 0)
+				type = type.Substring(0, type.IndexOf(" ")).Trim();
+			if (InspectionType.ContainsKey(type))
+				todo.WorkOrder.InspectionType = InspectionType[type].ToString();
 			else
 				todo.WorkOrder.InspectionType = InspectionType["PM"].ToString();
 			// original
@@ -424,9 +424,9 @@ namespace importer
 			if (customer == null)
 				customer = CreateNewCustomer(todo);
 			// *****  check if the machine already exists
-			List<Equipment> NewMachine = IsNewMachine(todo.Equipment.SerialNumber);
+			List<Equipment> machines = IsNewMachine(todo.Equipment.SerialNumber);
 			// The search also returns near matches, so only an exact serial is a known machine.
-			todo.Equipment.IsNew = !NewMachine.Select(x => x.SerialNumber).Contains(todo.Equipment.SerialNumber.Trim());
+			todo.Equipment.IsNew = !machines.Select(x => x.SerialNumber).Contains(todo.Equipment.SerialNumber.Trim());
 			if (todo.Equipment.IsNew)
 			{
 				if (model == null)
@@ -450,8 +450,8 @@ namespace importer
 				string eqSerial = todo.Equipment.SerialNumber.Trim();
 				// Keeps only results whose serial equals the trimmed serial, and takes the last
 				// one.
-				List<Equipment> ce = NewMachine.FindAll(x => x.SerialNumber == eqSerial);
-				equipment = ce[ce.Count - 1];
+				List<Equipment> matches = machines.FindAll(x => x.SerialNumber == eqSerial);
+				equipment = matches[matches.Count - 1];
 				equipment.Customer = customer;
 			}
 			// Get Template
@@ -561,7 +561,7 @@ namespace importer
 			int line = 1;
 			try
 			{
-				List<string> filelines = WriteFileToText(todo.PathToFile);
+				List<string> filelines = ReadFileLines(todo.PathToFile);
 				string[] lines = RemoveWhiteSpace(ref filelines);
 				for (int a = 0; a < lines.Length; a++)
 				{

@@ -42,7 +42,7 @@ namespace importer
         /// Reads the whole file and strips every carriage return, so only '\n' splits lines. Runs
         /// of \r are removed longest first, but the final single-\r pass would remove them anyway.
         /// </summary>
-        private static List<string> WriteFileToText(string file)
+        private static List<string> ReadFileLines(string file)
         {
             List<string> lines = new List<string>();
             //read file to a string
@@ -57,8 +57,8 @@ namespace importer
                 alldata = alldata.Replace("\r", "");
                 reader.Close();
             }
-            string[] files = alldata.Trim().Split('\n');
-            lines.AddRange(files);
+            string[] textLines = alldata.Trim().Split('\n');
+            lines.AddRange(textLines);
             return lines;
         }
 
@@ -371,11 +371,11 @@ namespace importer
             string businessObj = Serialize.ToJson(customer);
             // Returns the object the service sends back, which gives the caller a server-assigned
             // ID.
-            Customer customerid = _rservice.PostRest<Customer>(businessObj, "customers.svc");
+            Customer newCustomer = _rservice.PostRest<Customer>(businessObj, "customers.svc");
             // Cached, so a later file of this pass finds the customer.
-            if (customerid != null) _customers.Add(customerid);
+            if (newCustomer != null) _customers.Add(newCustomer);
 
-            return customerid;
+            return newCustomer;
         }
 
         private static Model CreateNewModel(Product defaultP, ToDo todo)
@@ -650,12 +650,12 @@ namespace importer
 
             try
             {
-                List<string> masterFile = WriteFileToText(todo.PathToFile);
-                string[] files = RemoveWhiteSpace(ref masterFile);
+                List<string> masterFile = ReadFileLines(todo.PathToFile);
+                string[] lines = RemoveWhiteSpace(ref masterFile);
 
-                foreach (string f in files)
+                foreach (string line in lines)
                 {
-                    string currentline = f.Trim();
+                    string currentline = line.Trim();
 
                     // Page headers reset the counter: page 1 restarts at line 1, and later pages
                     // jump to 18 so detail parsing continues. A header runs to its page number
@@ -749,9 +749,9 @@ namespace importer
 
         public static void GetInspectionTypes()
         {
-            List<InspectionType> _inspectionTypes = _rservice.RestGet<InspectionType>("inspectiontypes.svc");
+            List<InspectionType> inspectionTypes = _rservice.RestGet<InspectionType>("inspectiontypes.svc");
             InspectionType = new Dictionary<string, int>();
-            foreach (var insType in _inspectionTypes)
+            foreach (var insType in inspectionTypes)
             {
                 // Add throws if two types share a name.
                 InspectionType.Add(insType.Name, insType.ID);

@@ -94,8 +94,8 @@ namespace importer
 			var response = restClient.Execute(restRequest);
 			// Throws if the response body deserializes to null, for example when the body is
 			// empty.
-			var rrr = Deserialize.FromJson<RESTResponse<T>>(response.Content);
-			return rrr.data;
+			var result = Deserialize.FromJson<RESTResponse<T>>(response.Content);
+			return result.data;
 		}
 
 		public T PostRest<T>(string json, string endpoint)
@@ -116,8 +116,8 @@ namespace importer
 			Console.WriteLine();
 			Console.WriteLine();
 			Console.WriteLine(response.Content);
-			var rrr = Deserialize.FromJson<RESTResponse<T>>(response.Content);
-			return rrr.data;
+			var result = Deserialize.FromJson<RESTResponse<T>>(response.Content);
+			return result.data;
 
 		}
 		public T PostRest<T>(string json, string endpoint, Dictionary<string, string> parameters)
@@ -137,8 +137,8 @@ namespace importer
 			restRequest.AddBody(json, null);
 			restRequest.AddHeader("Accept", "application/json");
 			var response = restClient.Execute(restRequest);
-			var rrr = Deserialize.FromJson<RESTResponse<T>>(response.Content);
-			return rrr.data;
+			var result = Deserialize.FromJson<RESTResponse<T>>(response.Content);
+			return result.data;
 		}
 
 		public T PutRest<T>(string json, string endpoint)
@@ -158,8 +158,8 @@ namespace importer
 			Console.WriteLine();
 			Console.WriteLine();
 			Console.WriteLine(response.Content);
-			var rrr = Deserialize.FromJson<RESTResponse<T>>(response.Content);
-			return rrr.data;
+			var result = Deserialize.FromJson<RESTResponse<T>>(response.Content);
+			return result.data;
 
 		}
 		public T PutRest<T>(string json, string endpoint, Dictionary<string, string> parameters)
@@ -177,8 +177,8 @@ namespace importer
 			restRequest.AddBody(json, null);
 			restRequest.AddHeader("Accept", "application/json");
 			var response = restClient.Execute(restRequest);
-			var rrr = Deserialize.FromJson<RESTResponse<T>>(response.Content);
-			return rrr.data;
+			var result = Deserialize.FromJson<RESTResponse<T>>(response.Content);
+			return result.data;
 		}
 
 		public List<T> RestGet<T>(string endpoint, Dictionary<string, string> parameters = null)

@@ -18,16 +18,16 @@ namespace importer
             string xmlPath = Global.StorageDir;
             _intervalLookup = new Dictionary<string, int>();
             string finalPath = System.IO.Path.Combine(xmlPath, "IntervalData.xml");
-            XDocument dox = XDocument.Load(finalPath);
+            XDocument doc = XDocument.Load(finalPath);
             // DescendantNodes takes nested elements at every depth, not only direct children.
-            IEnumerable<XElement> rootedCCs = dox.Root.DescendantNodes().OfType<XElement>();
-            Dictionary<string, string> rlist = rootedCCs.ToDictionary(n => n.Name.ToString(), n => n.Value);
-            foreach (KeyValuePair<string, string> cc in rlist)
+            IEnumerable<XElement> elements = doc.Root.DescendantNodes().OfType<XElement>();
+            Dictionary<string, string> intervals = elements.ToDictionary(n => n.Name.ToString(), n => n.Value);
+            foreach (KeyValuePair<string, string> interval in intervals)
             {
                 // Removes every "ZZ" from the element name to form the key, so ZZ30 becomes 30.
                 // Add throws if two names reduce to the same key, and int.Parse throws on
                 // non-integer text.
-                _intervalLookup.Add(cc.Key.Replace("ZZ", ""), int.Parse(cc.Value));
+                _intervalLookup.Add(interval.Key.Replace("ZZ", ""), int.Parse(interval.Value));
             }
         }
         public static void BuildCCLookup(string os)
@@ -36,8 +36,8 @@ namespace importer
             string xmlPath = Global.StorageDir;
             string finalPath = System.IO.Path.Combine(xmlPath, "CCAddresses.xml");
             _cclookup = new Dictionary<string, string>();
-            XDocument dox = XDocument.Load(finalPath);
-            IEnumerable<XElement> rootedCCs = dox.Root.DescendantNodes().OfType<XElement>();
+            XDocument doc = XDocument.Load(finalPath);
+            IEnumerable<XElement> rootedCCs = doc.Root.DescendantNodes().OfType<XElement>();
             // Each call replaces the whole lookup. Duplicate element names make ToDictionary
             // throw.
             _cclookup = rootedCCs.ToDictionary(n => n.Name.ToString(), n => n.Value);

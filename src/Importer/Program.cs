@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 
 namespace Importer {
   class Program {
-    #region members [constatnts]
+    #region members [constants]
     public const string CMD_CREATE_JS_CLASSES_IMPORT_FILE = "CREATE_JS_CLASSES_IMPORT_FILE";
     public const string CMD_CREATE_CSS_CLASSES_IMPORT_FILE = "CREATE_CSS_CLASSES_IMPORT_FILE";
     public const string CMD_CREATE_PHP_CLASSES_IMPORT_FILE = "CREATE_PHP_CLASSES_IMPORT_FILE";
@@ -92,7 +92,7 @@ namespace Importer {
           };
         }
 
-        _ParseAgrs(aArgs_str_arr);
+        _ParseArgs(aArgs_str_arr);
 
         _RunCMD();
 
@@ -111,7 +111,7 @@ namespace Importer {
     }
 
 
-    private static void _ParseAgrs(string[] aArgs_str_arr) {
+    private static void _ParseArgs(string[] aArgs_str_arr) {
       char[] lSeparator_chr_arr = new char[1] { ':' };
       string[] lSplitted_str_arr;
       string lName_str;
@@ -189,7 +189,7 @@ namespace Importer {
         throw new Exception("ILE!");
       }
 
-      string lOuDirectory_str = _fCMDParams_str_str_d[OUT_DIRECTORY];
+      string lOutDirectory_str = _fCMDParams_str_str_d[OUT_DIRECTORY];
       string lOutFile_str = _fCMDParams_str_str_d[OUT_FILE];
 
       string lSourceDirectory_str = _fCMDParams_str_str_d[SOURCE_DIRECTORY];
@@ -260,7 +260,7 @@ namespace Importer {
 
       // The output path is made by joining strings without a separator, so OUT_DIRECTORY must end
       // with a backslash.
-      _SaveContentInFile(lContentToSave_str, lOuDirectory_str + lOutFile_str);
+      _SaveContentInFile(lContentToSave_str, lOutDirectory_str + lOutFile_str);
     }
 
 
@@ -310,13 +310,13 @@ namespace Importer {
 
       // Content is decoded as UTF-8 whatever its real encoding; the marker is plain ASCII, so it
       // is still found.
-      string lRezult_str = Encoding.UTF8.GetString(lFileContent_byte_arr);
+      string lResult_str = Encoding.UTF8.GetString(lFileContent_byte_arr);
 
       lTimer_sw.Stop();
 
       Console.WriteLine("Time: " + lTimer_sw.ElapsedMilliseconds + " ms");
 
-      return lRezult_str;
+      return lResult_str;
     }
 
 
@@ -326,18 +326,18 @@ namespace Importer {
       Stopwatch lTimer_sw = new Stopwatch();
       lTimer_sw.Start();
 
-      string lRezult_str = string.Empty;
+      string lResult_str = string.Empty;
       int lFilesCount_int = aFileNames_str_arrl.Count;
 
       for(int lIdx_int = 0; lIdx_int < lFilesCount_int; lIdx_int++) {
-        lRezult_str += _GetFileContent(aFileNames_str_arrl[lIdx_int] as string);
+        lResult_str += _GetFileContent(aFileNames_str_arrl[lIdx_int] as string);
       }
 
       lTimer_sw.Stop();
 
       Console.WriteLine("Time: " + lTimer_sw.ElapsedMilliseconds + " ms");
 
-      return lRezult_str;
+      return lResult_str;
     }
 
 
