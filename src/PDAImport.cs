@@ -120,7 +120,7 @@ namespace importer
 			_reason.IsActive = true;
 			_reason.CreateDate = new DateTime(2013, 10, 01, 9, 23, 07);
 			_reason.CreateUserID = -1;
-			_reason.UpdateDate = new DateTime(2013, 10, 01, 9, 23, 07); ;
+			_reason.UpdateDate = new DateTime(2013, 10, 01, 9, 23, 07);
 			_reason.UpdateUserID = -1;
 		}
 	}

@@ -531,7 +531,7 @@ namespace importer
 				Inspection current = _rservice.RestGet<Inspection>(true, "inspections.svc", data);
 				// Call RALRETRA inspection web method
 				data["create"] = string.Format("{0}/{1}/{2}", 1691, wo.ID, -1);
-				Inspection preload = _rservice.RestGet<Inspection>(true, "inspections.svc", data);
+				_rservice.RestGet<Inspection>(true, "inspections.svc", data);
 				if (current != null && current.ID != 0)
 				{
 					todo.Success = true;
@@ -553,9 +553,6 @@ namespace importer
 			todo.WorkOrder = new WorkOrderImport();
 			todo.Equipment = new EquipmentImport();
 			todo.Parts = new List<PartImport>();
-			string model = string.Empty;
-			string serial = string.Empty;
-			string currentWorkOrder = string.Empty;
 			bool special = false;
 			StringBuilder sb = new StringBuilder();
 			int line = 1;
@@ -674,7 +671,7 @@ namespace importer
 			_reason.IsActive = true;
 			_reason.CreateDate = new DateTime(2013, 10, 01, 9, 23, 07);
 			_reason.CreateUserID = -1;
-			_reason.UpdateDate = new DateTime(2013, 10, 01, 9, 23, 07); ;
+			_reason.UpdateDate = new DateTime(2013, 10, 01, 9, 23, 07);
 			_reason.UpdateUserID = -1;
 		}
 

@@ -609,7 +609,7 @@ namespace importer
             // its result is not used.
             inspectionPath = string.Format("{0}/{1}/{2}", 1691, wo.ID, -1);
             inspectionParams["create"] = inspectionPath;
-            Inspection ins2 = _rservice.RestGet<Inspection>(true, "inspections.svc", inspectionParams);
+            _rservice.RestGet<Inspection>(true, "inspections.svc", inspectionParams);
 
             #endregion
 
@@ -640,8 +640,6 @@ namespace importer
             todo.WorkOrder = new WorkOrderImport();
             todo.Equipment = new EquipmentImport();
             todo.Parts = new List<PartImport>();
-            string description = string.Empty;
-            string intervalType = string.Empty;
             bool isSpecial = false;
             System.Text.StringBuilder specialInstructions = new System.Text.StringBuilder();
 
@@ -706,7 +704,7 @@ namespace importer
                 }
 
                 // The import needs at least one part, so an empty placeholder is added.
-                if (todo.Parts.Count == 0) /// need at least one part
+                if (todo.Parts.Count == 0)
                 {
                     PartImport p = new PartImport();
                     p.Description = string.Empty;

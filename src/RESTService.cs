@@ -78,7 +78,6 @@ namespace importer
 		/// </summary>
 		public T RestGet<T>(bool single, string endpoint, Dictionary<string, string> parameters = null)
 		{
-			RESTResponse<T> rr = new RESTResponse<T>();
 			string url = _baseUrl + "/" + endpoint + "/";
 			if (parameters != null)
 			{
@@ -100,7 +99,6 @@ namespace importer
 
 		public T PostRest<T>(string json, string endpoint)
 		{
-			RESTResponse<T> rr = new RESTResponse<T>();
 			RestSharp.RestClient restClient = new RestSharp.RestClient(_baseUrl + "/" + endpoint + "/");
 			Console.WriteLine();
 			Console.WriteLine();
@@ -122,7 +120,6 @@ namespace importer
 		}
 		public T PostRest<T>(string json, string endpoint, Dictionary<string, string> parameters)
 		{
-			RESTResponse<T> rr = new RESTResponse<T>();
 			string url = _baseUrl + "/" + endpoint + "/";
 
 			// A null parameters argument throws here, unlike in the GET overloads.
@@ -143,7 +140,6 @@ namespace importer
 
 		public T PutRest<T>(string json, string endpoint)
 		{
-			RESTResponse<T> rr = new RESTResponse<T>();
 			RestSharp.RestClient restClient = new RestSharp.RestClient(_baseUrl + "/" + endpoint + "/");
 			Console.WriteLine();
 			Console.WriteLine();
@@ -164,7 +160,6 @@ namespace importer
 		}
 		public T PutRest<T>(string json, string endpoint, Dictionary<string, string> parameters)
 		{
-			RESTResponse<T> rr = new RESTResponse<T>();
 			string url = _baseUrl + "/" + endpoint + "/";
 
 			foreach (var kvp in parameters)
@@ -198,7 +193,6 @@ namespace importer
 			RestRequest restRequest = new RestRequest();
 			restRequest.Method = Method.Get;
 			restRequest.AddHeader("Accept", "application/json");
-			restRequest.Method = Method.Get;
 			// AddRange throws if "data" is missing or null in the response.
 			rr = Deserialize.FromJson<RESTResponse<List<T>>>(restClient.Execute(restRequest).Content);
 			List<T> t = new List<T>();

@@ -199,7 +199,6 @@ namespace Importer {
       ArrayList lFilesSortedData_sfds_arrl = new ArrayList();
       string lFileName_str;
       string lFileContent_str;
-      char[] lSplitter_chr_arr = new char[1] { ':' };
       int lFilesCount_int = lFilesNames_str_arrl.Count;
       int lFileImportPriority_int;
 
