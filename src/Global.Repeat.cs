@@ -78,7 +78,7 @@ namespace importer
         /// </summary>
         public static DateTime DateFormatter(string d, bool hastime = true)
         {
-            string y, m, t, x, ret;
+            string m, t, x, ret;
             DateTime result = new DateTime();
 
             if (d.IndexOf("JAN") != -1)

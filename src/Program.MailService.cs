@@ -29,7 +29,7 @@ namespace importer
             _todos = new List<ToDo>();
             IConfidentialClientApplication cca = ConfidentialClientApplicationBuilder.Create(Global.Settings.MailProperties.AppID)
             .WithClientSecret(Global.Settings.MailProperties.SecretV)
-            .WithTenantId(Global.Settings.MailProperties.TenentID)
+            .WithTenantId(Global.Settings.MailProperties.TenantID)
             .Build();
             string[] ewsScopes = new string[] { Global.Settings.MailProperties.Scope}; 
             // When the token can't be had, this pass ends and the next one tries again.

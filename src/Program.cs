@@ -137,7 +137,7 @@ namespace importer
             var confidentialClientApplication = ConfidentialClientApplicationBuilder
               .Create(Global.Settings.MailProperties.AppID)
               .WithClientSecret(Global.Settings.MailProperties.SecretV)
-              .WithTenantId(Global.Settings.MailProperties.TenentID)
+              .WithTenantId(Global.Settings.MailProperties.TenantID)
               .Build();
 
             var scopes = new string[] {Global.Settings.MailProperties.Scope};
@@ -249,7 +249,7 @@ namespace importer
             var confidentialClientApplication = ConfidentialClientApplicationBuilder
               .Create(Global.Settings.MailProperties.AppID)
               .WithClientSecret(Global.Settings.MailProperties.SecretV)
-              .WithTenantId(Global.Settings.MailProperties.TenentID)
+              .WithTenantId(Global.Settings.MailProperties.TenantID)
               .Build();
 
             var scopes = new string[] { Global.Settings.MailProperties.Scope };

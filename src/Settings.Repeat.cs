@@ -66,7 +66,7 @@ namespace importer
         /// being read from existing files.
         /// </summary>
         [JsonProperty(PropertyName = "TenentID")]
-        public string TenentID { get; set; }
+        public string TenantID { get; set; }
 
         [JsonProperty(PropertyName = "ObjectId")]
         public string ObjectId { get; set; }

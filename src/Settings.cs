@@ -40,7 +40,7 @@ namespace importer
         public string AppID { get; set; }
 
         [JsonProperty("TenentID")]
-        public string TenentID { get; set; }
+        public string TenantID { get; set; }
 
         [JsonProperty("ObjectId")]
         public string ObjectId { get; set; }
