@@ -292,7 +292,7 @@ namespace importer
 		/// Compares trimmed names. With duplicates, the last cached match wins, and no match
 		/// returns null.
 		/// </summary>
-		static Customer IsNewCustomer(string name)
+		static Customer FindCustomer(string name)
 		{
 			List<Customer> customers = _customers.FindAll(x => x.Name.Trim() == name.Trim());
 			if (customers.Count > 1)
@@ -400,7 +400,7 @@ namespace importer
 
 
 
-		static List<Equipment> IsNewMachine(string serial)
+		static List<Equipment> FindMachines(string serial)
 		{
 			Dictionary<string, string> data = new Dictionary<string, string>();
 			data.Add("search", serial);
@@ -420,11 +420,11 @@ namespace importer
 			Model model = _models.Find(x => x.Name.Trim() == strModel);
 			Product defaultP = _products.Find(x => x.ID == 14);
 			// GET CUSTOMER
-			Customer customer = IsNewCustomer(todo.Customer.Name);
+			Customer customer = FindCustomer(todo.Customer.Name);
 			if (customer == null)
 				customer = CreateNewCustomer(todo);
 			// *****  check if the machine already exists
-			List<Equipment> machines = IsNewMachine(todo.Equipment.SerialNumber);
+			List<Equipment> machines = FindMachines(todo.Equipment.SerialNumber);
 			// The search also returns near matches, so only an exact serial is a known machine.
 			todo.Equipment.IsNew = !machines.Select(x => x.SerialNumber).Contains(todo.Equipment.SerialNumber.Trim());
 			if (todo.Equipment.IsNew)

@@ -328,7 +328,7 @@ namespace importer
         /// Matches by trimmed name. When there are duplicates the last one in the list wins, and
         /// null means the customer must be created.
         /// </summary>
-        private static Customer IsNewCustomer(string name)
+        private static Customer FindCustomer(string name)
         {
             List<Customer> elements =
                 RALRETRAImport._customers.FindAll(delegate(Customer x) { return x.Name.Trim() == name.Trim(); });
@@ -454,7 +454,7 @@ namespace importer
         /// <summary>
         /// Server-side search by serial. The caller still filters for an exact serial match.
         /// </summary>
-        internal static List<Equipment> IsNewMachine(string serial)
+        internal static List<Equipment> FindMachines(string serial)
         {
             Dictionary<string, string> additionalParams = new Dictionary<string, string>();
             additionalParams.Add("search", serial);
@@ -476,13 +476,13 @@ namespace importer
             // Product 14 is the default product for any model this creates.
             Product prod = _products.Find(x => x.ID == 14);
 
-            Customer customer = IsNewCustomer(todo.Customer.Name);
+            Customer customer = FindCustomer(todo.Customer.Name);
             if (customer == null)
             {
                 customer = CreateNewCustomer(todo);
             }
 
-            List<Equipment> eqResult = IsNewMachine(todo.Equipment.SerialNumber);
+            List<Equipment> eqResult = FindMachines(todo.Equipment.SerialNumber);
 
             // The search also returns near matches, so the machine is new unless one has exactly
             // this serial.

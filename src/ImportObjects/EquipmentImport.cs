@@ -17,12 +17,12 @@ namespace importer.ImportObjects
         public bool IsNew { get; set; }
 
         /// <summary>
-        /// Searches equipments.svc by serial through RALRETRAImport.IsNewMachine and returns the ID
+        /// Searches equipments.svc by serial through RALRETRAImport.FindMachines and returns the ID
         /// of the last machine whose serial is exactly this one, or 0 when there is none.
         /// </summary>
         public static int MachineExists(string serial)
         {
-            Equipment machine = RALRETRAImport.IsNewMachine(serial).FindAll(x => x.SerialNumber == serial).LastOrDefault();
+            Equipment machine = RALRETRAImport.FindMachines(serial).FindAll(x => x.SerialNumber == serial).LastOrDefault();
             return machine == null ? 0 : machine.ID;
         }
     }
