@@ -4,7 +4,7 @@ namespace importer.RestObjects
 {
     /// <summary>
     /// Customer record exchanged with the web service. Only the JsonProperty members are mapped. A
-    /// missing CreateDate reads as DateTime.MinValue, while a missing UpdateDate stays null.
+    /// A missing CreateDate reads as DateTime.MinValue, while a missing UpdateDate stays null.
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
     public class Customer
